@@ -1,0 +1,99 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class PixelToVoxel : MonoBehaviour
+{
+		/// <summary>
+		/// Returns a new list sorted by r+g+b, lowest first, with the colour inserted before the
+		/// first brighter entry; duplicates return the same list unchanged.
+		/// </summary>
+		private List<Color> PutColorInList (Color color, List<Color> oColor)
+		{
+				List<Color> ret = new List<Color> ();
+		
+				bool inserted = false;
+
+				if (!oColor.Contains (color)) {
+						for (int i=0; i<oColor.Count; i++) {
+								float col = (oColor [i].r + oColor [i].g + oColor [i].b);
+								float c = color.r + color.g + color.b;
+								// Ties go after existing entries of equal brightness, because the
+								// check is strictly less than.
+								if (c < col && !inserted) {
+										ret.Add (color);
+										inserted = true;
+								}
+								ret.Add (oColor [i]);
+						}
+
+						if (!inserted) {
+								ret.Add (color);
+						}
+				} else {
+						ret = oColor;
+				}
+
+				return ret;
+		}
+
+		/// <summary>
+		/// Index of the colour in the list, used as the cube's depth; a colour not in the list
+		/// gives the list length.
+		/// </summary>
+		private float GetVoxelLayer (List<Color> colors, Color oColor)
+		{
+				int o = 0;
+
+				foreach (Color col in colors) {
+						if (col == oColor) {
+								break;
+						} else {
+								o++;
+						}
+				}
+
+				return o;
+		}
+
+		public static PixelToVoxel instance; 
+
+		void Start ()
+		{
+				instance = this;
+		} 
+
+		public Texture2D texture2d;
+		public Material mat; 
+
+		public void CreateVoxelsFromT2d (Texture2D t2d)
+		{
+				Transform cubes = new GameObject ("cubes").transform;
+
+				List<Color> colors = new List<Color> ();
+
+				// The first pass builds the full sorted palette so each pixel's depth is known
+				// before any cube is placed.
+				for (int x=0; x<t2d.width; x++) {
+						for (int y=0; y<t2d.height; y++) {
+								colors = PutColorInList (t2d.GetPixel (x, y), colors);
+						}
+				}
+
+				for (int x=0; x<t2d.width; x++) {
+						for (int y=0; y<t2d.height; y++) {
+								GameObject cube = GameObject.CreatePrimitive (PrimitiveType.Cube);
+								cube.transform.position = new Vector3 (x, y, GetVoxelLayer (colors, t2d.GetPixel (x, y)));
+								cube.GetComponent<Renderer> ().material = new Material (Shader.Find ("Diffuse"));
+								cube.GetComponent<Renderer> ().material.color = t2d.GetPixel (x, y);
+								cube.transform.parent = cubes;
+						}
+				}
+
+				// Shifting by -16 centres a 32 pixel wide image on the origin.
+				cubes.Translate (-16, -16, 0);
+		}
+
+		void Update ()
+		{
+		}
+}
