@@ -134,7 +134,7 @@ public class FlakePixelFractal : MonoBehaviour
         mfs[mfs.Count - 1].mesh = m;
         fractalCanvases[fractalCanvases.Count - 1].transform.position = worldPosition;
         mrs[mrs.Count - 1].material = pixelCanvasShader;
-        mrs[mrs.Count - 1].renderer.enabled = showCanvas;
+        mrs[mrs.Count - 1].enabled = showCanvas;
     }
     /// <summary>
     /// Advances one walker by a single pixel and paints that pixel with its mirror images. Each
