@@ -84,7 +84,7 @@ namespace UnityEngine
 
             Input.down = null;
             time += deltaTime;
-            foreach ((Object target, float due) in destroys.Where(d => d.time <= time))
+            foreach ((Object target, float _) in destroys.Where(d => d.time <= time))
             {
                 Component component = (Component)target;
                 component.gameObject.components.Remove(component);
