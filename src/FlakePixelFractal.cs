@@ -457,6 +457,10 @@ public class FlakePixelFractal : MonoBehaviour
         {
             mainAudioSource.volume = 1;
         }
+        else
+        {
+            mainAudioSource.volume = 0;
+        }
         if (thumphAudioFrac && audioFrqTimer <= 0)
         {
             // Each hit gets its own AudioSource so overlapping hits keep their own pitch. Each

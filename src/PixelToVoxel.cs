@@ -89,8 +89,8 @@ public class PixelToVoxel : MonoBehaviour
 						}
 				}
 
-				// Shifting by -16 centres a 32 pixel wide image on the origin.
-				cubes.Translate (-16, -16, 0);
+				// Shifting by half the size centres the image on the origin.
+				cubes.Translate (-t2d.width / 2, -t2d.height / 2, 0);
 		}
 
 		void Update ()

@@ -65,7 +65,7 @@ public class FlakePixelFractalTests
     }
 
     [Fact]
-    public void MusicLoopsMutedUntilMainAudioFracAndEachHitGoesThreeSecondsLater()
+    public void MusicLoopsMutedWithoutMainAudioFracAndEachHitGoesThreeSecondsLater()
     {
         fractal.audioFrqLegacy = 1;
         Player.Frame(0.25f);
@@ -88,6 +88,10 @@ public class FlakePixelFractalTests
         AudioSource hit = fractal.gameObject.GetComponents<AudioSource>()[1];
         Assert.Same(fractal.xmInst, hit.clip);
         Assert.True(hit.isPlaying);
+
+        fractal.mainAudioFrac = false;
+        Player.Frame(0.25f);
+        Assert.Equal(0, music.volume);
     }
 
     [Fact]

@@ -21,8 +21,8 @@ public class SceneTests
 
         new GameObject("voxels").AddComponent<PixelToVoxel>().CreateVoxelsFromT2d(texture);
 
-        // Blue is darkest; green ties with red and comes after it, as red was read first.
-        var expected = new[] { (red, new Vector3(-16, -16, 1)), (blue, new Vector3(-15, -16, 0)), (green, new Vector3(-16, -15, 2)), (red, new Vector3(-15, -15, 1)) };
+        // Shifted by half the size. Blue is darkest; green ties with red and comes after it, as red was read first.
+        var expected = new[] { (red, new Vector3(-1, -1, 1)), (blue, new Vector3(0, -1, 0)), (green, new Vector3(-1, 0, 2)), (red, new Vector3(0, 0, 1)) };
         var cubes = Player.Find("Cube").Select(c => (c.GetComponent<Renderer>().material.color, c.transform.position));
         Assert.Equal(expected.OrderBy(e => e.Item2.ToString()), cubes.OrderBy(c => c.position.ToString()));
         Assert.Equal(4, Demo.Cubes());
