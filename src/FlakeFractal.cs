@@ -93,13 +93,13 @@ public class FlakeFractal : MonoBehaviour {
         tempTexture = t2d;
     }
 
-    bool smintDir;
+    bool paintBlack;
 
     /// <summary>
     /// Every call inverts the phase when the pixel count is odd and keeps it when even; the flag
     /// carries over between frames.
     /// </summary>
-    void SmintPaint()
+    void PaintChecker()
     {
         // Reads back and reuploads the whole texture each frame, which costs in proportion to
         // cSize squared.
@@ -107,7 +107,7 @@ public class FlakeFractal : MonoBehaviour {
 
         for (int i = 0; i < a.Length; i++)
         {
-            if (smintDir)
+            if (paintBlack)
             {
                 a[i] = Color.black;
             }
@@ -115,7 +115,7 @@ public class FlakeFractal : MonoBehaviour {
             {
                 a[i] = Color.white;
             }
-            smintDir = !smintDir;
+            paintBlack = !paintBlack;
         }
         tempTexture.SetPixels(a);
         tempTexture.Apply();
@@ -256,6 +256,6 @@ public class FlakeFractal : MonoBehaviour {
     }
 
 	void Update () {
-        SmintPaint();
+        PaintChecker();
 	}
 }

@@ -23,7 +23,7 @@ public class FlakePixelFractal : MonoBehaviour
     public float repaintTimerLegacy = 0.01337f;
     private List<MeshRenderer> mrs;
     private List<MeshFilter> mfs;
-    Vector2[] qlints;
+    Vector2[] walkers;
 
     public bool angkorwatal = false;
     public int expensiveItterationLength = 2;
@@ -63,7 +63,7 @@ public class FlakePixelFractal : MonoBehaviour
         CreateCanvas(Vector3.zero);
         CreateTexture();
 
-        qlints = new Vector2[]{
+        walkers = new Vector2[]{
             new Vector2(cSize*0.5f, cSize*0.5f),
             new Vector2(0, 0),
             new Vector2(cSize*0.25f, cSize*0.25f),
@@ -141,10 +141,8 @@ public class FlakePixelFractal : MonoBehaviour
     /// attempt restarts from the same start point, so the walker never moves more than one step per
     /// call. The returned point becomes the walker's next position.
     /// </summary>
-    Vector2 FlakeFrac(Vector2 qlintVector)
+    Vector2 FlakeFrac(Vector2 lintVector)
     {
-        Vector2 lintVector = new Vector2(qlintVector.x, qlintVector.y);
-
         Color32 paintColor;
 
         bool inTheVortex = false;
@@ -160,9 +158,7 @@ public class FlakePixelFractal : MonoBehaviour
 
         Vector2 initVect = lintVector;
 
-        int lm_R = 0;
-
-        bool[] acc = new bool[4];
+        bool[] triedDirections = new bool[4];
 
         int dirInt = 0;
 
@@ -174,37 +170,37 @@ public class FlakePixelFractal : MonoBehaviour
             // starts on one, the loop does not run and the start pixel is repainted.
             while (tempPixels[ClampVector2ToIndexInsideOfArray(lintVector, tempPixels)].Equals(backgroundColor))
             {
-                dirInt = lm_R = Random.Range(0, 4);
+                dirInt = Random.Range(0, 4);
 
                 // Resetting here makes each try a fresh one-step move in a random direction, not a
                 // drift of several steps.
                 lintVector = initVect;
 
-                if (lm_R == 0)
+                if (dirInt == 0)
                 {
                     lintVector.x += 1;
-                    acc[0] = true;
+                    triedDirections[0] = true;
                 }
-                else if (lm_R == 1)
+                else if (dirInt == 1)
                 {
                     lintVector.y += 1;
-                    acc[1] = true;
+                    triedDirections[1] = true;
                 }
-                else if (lm_R == 2)
+                else if (dirInt == 2)
                 {
                     lintVector.x -= 1;
-                    acc[2] = true;
+                    triedDirections[2] = true;
                 }
-                else if (lm_R == 3)
+                else if (dirInt == 3)
                 {
                     lintVector.y -= 1;
-                    acc[3] = true;
+                    triedDirections[3] = true;
                 }
 
                 // Once all four directions have been drawn, the walker stops trying and accepts
                 // the last neighbour even if it fails the test. The pitch also snaps back to 1.
                 // Without this, a walker boxed in on all sides would loop forever.
-                if (acc[0] && acc[1] && acc[2] && acc[3])
+                if (triedDirections[0] && triedDirections[1] && triedDirections[2] && triedDirections[3])
                 {
                     pitchType = 1;
                     break;
@@ -216,32 +212,32 @@ public class FlakePixelFractal : MonoBehaviour
             // In normal mode the walker hunts for an unpainted (background) neighbour.
             while (!tempPixels[ClampVector2ToIndexInsideOfArray(lintVector, tempPixels)].Equals(backgroundColor))
             {
-                dirInt = lm_R = Random.Range(0, 4);
+                dirInt = Random.Range(0, 4);
 
                 lintVector = initVect;
 
-                if (lm_R == 0)
+                if (dirInt == 0)
                 {
                     lintVector.x += 1;
-                    acc[0] = true;
+                    triedDirections[0] = true;
                 }
-                else if (lm_R == 1)
+                else if (dirInt == 1)
                 {
                     lintVector.y += 1;
-                    acc[1] = true;
+                    triedDirections[1] = true;
                 }
-                else if (lm_R == 2)
+                else if (dirInt == 2)
                 {
                     lintVector.x -= 1;
-                    acc[2] = true;
+                    triedDirections[2] = true;
                 }
-                else if (lm_R == 3)
+                else if (dirInt == 3)
                 {
                     lintVector.y -= 1;
-                    acc[3] = true;
+                    triedDirections[3] = true;
                 }
 
-                if (acc[0] && acc[1] && acc[2] && acc[3])
+                if (triedDirections[0] && triedDirections[1] && triedDirections[2] && triedDirections[3])
                 {
                     pitchType = 1;
 
@@ -274,8 +270,6 @@ public class FlakePixelFractal : MonoBehaviour
         {
             pitchType -= 0.01f;
         }
-
-        initVect = lintVector;
 
         if (useDumbSlowAndOldPixelPainter)
         {
@@ -330,18 +324,15 @@ public class FlakePixelFractal : MonoBehaviour
 
         // tempPixels keeps this array. Later edits go to it and are only uploaded by SetPixels32
         // in Update.
-        Color32[] pixelsizemember = t2d.GetPixels32();
-        bool wasPainter = false;
+        Color32[] pixels = t2d.GetPixels32();
 
-        for (int s = 0; s < pixelsizemember.Length; s++)
+        for (int s = 0; s < pixels.Length; s++)
         {
-            ref Color32 m = ref pixelsizemember[s];
-            m = backgroundColor;
-            wasPainter = !wasPainter;
+            pixels[s] = backgroundColor;
         }
-        tempPixels = pixelsizemember;
+        tempPixels = pixels;
 
-        t2d.SetPixels32(pixelsizemember);
+        t2d.SetPixels32(pixels);
         t2d.Apply();
         pixelCanvasShader.mainTexture = t2d;
         tempTexture = t2d;
@@ -351,37 +342,34 @@ public class FlakePixelFractal : MonoBehaviour
     {
         for (int d = 0; d < tempPixels.Length; d++)
         {
-            ref Color32 g = ref tempPixels[d];
-            g = backgroundColor;
+            tempPixels[d] = backgroundColor;
         }
 
         tempTexture.SetPixels32(tempPixels);
         tempTexture.Apply();
     }
 
-    bool smintDir = false;
-    void SmintPaint()
+    bool paintBlack = false;
+    void PaintChecker()
     {
-        Color[] tempPixels = tempTexture.GetPixels();
+        Color[] pixels = tempTexture.GetPixels();
 
-        for (int s = 0; s < tempPixels.Length; s++)
+        for (int s = 0; s < pixels.Length; s++)
         {
-            if (smintDir)
+            if (paintBlack)
             {
-                ref Color m = ref tempPixels[s];
-                m = Color.black;
+                pixels[s] = Color.black;
             }
             else
             {
-                ref Color m = ref tempPixels[s];
-                m = Color.white;
+                pixels[s] = Color.white;
             }
             // The toggle is a field, so the checker phase carries over between calls. On an
             // even-width texture every row starts with the same colour, giving stripes rather than
             // a checkerboard.
-            smintDir = !smintDir;
+            paintBlack = !paintBlack;
         }
-        tempTexture.SetPixels(tempPixels);
+        tempTexture.SetPixels(pixels);
         tempTexture.Apply();
     }
 
@@ -404,7 +392,7 @@ public class FlakePixelFractal : MonoBehaviour
         ClearScreen();
         // These are the same six seeds as in Start, so a restart grows from the same positions on
         // a cleared image.
-        qlints = new Vector2[]{
+        walkers = new Vector2[]{
             new Vector2(cSize*0.5f, cSize*0.5f),
             new Vector2(0, 0),
             new Vector2(cSize*0.25f, cSize*0.25f),
@@ -437,10 +425,9 @@ public class FlakePixelFractal : MonoBehaviour
             // Raising it speeds growth without extra Apply calls.
             for (int l = 0; l < expensiveItterationLength; l++)
             {
-                for (int g = 0; g < qlints.Length; g++)
+                for (int g = 0; g < walkers.Length; g++)
                 {
-                    ref Vector2 m = ref qlints[g];
-                    m = FlakeFrac(qlints[g]);
+                    walkers[g] = FlakeFrac(walkers[g]);
                 }
             }
             // The SetPixel painter writes to the texture directly. Copying the stale array here
@@ -487,17 +474,17 @@ public class FlakePixelFractal : MonoBehaviour
 
         int index = x + y * (int)cSize;
 
-        bool js = true;
+        bool wrapping = true;
 
         int itterationLimit = 100;
-        while (js)
+        while (wrapping)
         {
-            js = index < 0 || index > pixelArray.Length;
+            wrapping = index < 0 || index > pixelArray.Length;
 
             itterationLimit--;
             if (itterationLimit == 0)
             {
-                js = false;
+                wrapping = false;
             }
 
             if (index < 0)
@@ -522,17 +509,17 @@ public class FlakePixelFractal : MonoBehaviour
     {
         int index = x + y * (int)cSize;
 
-        bool js = true;
+        bool wrapping = true;
 
         int itterationLimit = 100;
-        while (js)
+        while (wrapping)
         {
-            js = index < 0 || index > pixelArray.Length;
+            wrapping = index < 0 || index > pixelArray.Length;
 
             itterationLimit--;
             if (itterationLimit == 0)
             {
-                js = false;
+                wrapping = false;
             }
 
             if (index < 0)
@@ -557,15 +544,14 @@ public class FlakePixelFractal : MonoBehaviour
             if (subtractRed && !pixelArray[index].Equals(backgroundColor))
             {
                 c = pixelArray[index];
-                c.r -= (byte)(10);
+                c.r -= 10;
                 if (c.r < 0)
                 {
                     c.r = 255;
                 }
             }
 
-            ref Color32 m = ref pixelArray[index];
-            m = c;
+            pixelArray[index] = c;
         }
         catch (System.Exception)
         {
