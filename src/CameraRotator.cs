@@ -11,12 +11,12 @@ public class CameraRotator : MonoBehaviour {
 	private Vector3 speedVector = Vector3.zero;
 	private Vector3 positionLerp = Vector3.zero;
 	private Vector3 skullLerp = Vector3.zero;
-	private bool skullean;
+	private bool skullArrived;
 	public Transform skullJaw;
 	public Vector3 skullJawLerp;
 
 	private Quaternion originalLocalRotationSkull = Quaternion.identity;
-	private Quaternion skullRotationSlep = Quaternion.identity;
+	private Quaternion skullTilt = Quaternion.identity;
 
 	public float jawTimerLegacy = .01337f;
 
@@ -75,7 +75,7 @@ public class CameraRotator : MonoBehaviour {
 				FlakePixelFractal.instance.detailColorMin = FlakePixelFractal.instance.detailColorMin2;
 				FlakePixelFractal.instance.detailColorMax = FlakePixelFractal.instance.detailColorMax2;
 				FlakePixelFractal.instance.Restart();
-				skullean = true;
+				skullArrived = true;
 				initedColorsOnFractal = true;
 			}
 		}
@@ -113,19 +113,19 @@ public class CameraRotator : MonoBehaviour {
 				// Alternating the clamp ranges forces the drift direction to flip sign each
 				// period, with magnitude 1 to 7.
 				speedVector.z = Mathf.Clamp(speedVector.z, 1, 7);
-				if (skullean)
+				if (skullArrived)
 				{
-					skullRotationSlep = Quaternion.Euler(0, 0, -20);
+					skullTilt = Quaternion.Euler(0, 0, -20);
 				}
 			}
 			else
 			{
 				speedVector.z = Mathf.Clamp(speedVector.z, -7, -1);
-				if (skullean) {
-					skullRotationSlep = Quaternion.Euler(0, 0, 20);
+				if (skullArrived) {
+					skullTilt = Quaternion.Euler(0, 0, 20);
 				}
 			}
-			skull.localRotation = skullRotationSlep;
+			skull.localRotation = skullTilt;
 			positionLerp = new Vector3(0, 0, Random.Range(-100f, 100f));
 
 			// p works out to |z| / 8, clamped to .25..1; for example z = -4 gives 0.5, and z = 7
@@ -149,7 +149,7 @@ public class CameraRotator : MonoBehaviour {
 			currentPitch = p;
 			skulldir = !skulldir;
 
-			if (skullean)
+			if (skullArrived)
 			{
 				skull.localPosition = new Vector3(0, 0, 1);
 			}
@@ -159,7 +159,7 @@ public class CameraRotator : MonoBehaviour {
 		// speeds.
 		FlakePixelFractal.instance.mainAudioSource.pitch = Mathf.Lerp(FlakePixelFractal.instance.mainAudioSource.pitch, currentPitch, Time.smoothDeltaTime * 7);
 
-		if (skullean)
+		if (skullArrived)
 		{
 			_transform.Rotate(speedVector * speed);
 		}
@@ -167,14 +167,14 @@ public class CameraRotator : MonoBehaviour {
 		// -70 and 70 on z.
 		_transform.position = Vector3.Lerp(_transform.position, speedVector * -10, Time.smoothDeltaTime * speed);
 
-		if (!skullean)
+		if (!skullArrived)
 		{
 			skull.localPosition = Vector3.Lerp(skull.localPosition, skullLerp, Time.smoothDeltaTime * speed);
 			// The first approach ends once the skull comes within 3.5 of the target, which
 			// switches to the slower follow below.
 			if (skull.localPosition.z < 3.5f)
 			{
-				skullean = true;
+				skullArrived = true;
 			}
 		}
 		else
