@@ -7,15 +7,15 @@ public class PixelToVoxel : MonoBehaviour
 		/// Returns a new list sorted by r+g+b, lowest first, with the colour inserted before the
 		/// first brighter entry; duplicates return the same list unchanged.
 		/// </summary>
-		private List<Color> PutColorInList (Color color, List<Color> oColor)
+		private List<Color> PutColorInList (Color color, List<Color> sortedColors)
 		{
 				List<Color> ret = new List<Color> ();
 		
 				bool inserted = false;
 
-				if (!oColor.Contains (color)) {
-						for (int i=0; i<oColor.Count; i++) {
-								float col = (oColor [i].r + oColor [i].g + oColor [i].b);
+				if (!sortedColors.Contains (color)) {
+						for (int i=0; i<sortedColors.Count; i++) {
+								float col = (sortedColors [i].r + sortedColors [i].g + sortedColors [i].b);
 								float c = color.r + color.g + color.b;
 								// Ties go after existing entries of equal brightness, because the
 								// check is strictly less than.
@@ -23,14 +23,14 @@ public class PixelToVoxel : MonoBehaviour
 										ret.Add (color);
 										inserted = true;
 								}
-								ret.Add (oColor [i]);
+								ret.Add (sortedColors [i]);
 						}
 
 						if (!inserted) {
 								ret.Add (color);
 						}
 				} else {
-						ret = oColor;
+						ret = sortedColors;
 				}
 
 				return ret;
@@ -40,19 +40,19 @@ public class PixelToVoxel : MonoBehaviour
 		/// Index of the colour in the list, used as the cube's depth; a colour not in the list
 		/// gives the list length.
 		/// </summary>
-		private float GetVoxelLayer (List<Color> colors, Color oColor)
+		private float GetVoxelLayer (List<Color> colors, Color color)
 		{
-				int o = 0;
+				int layer = 0;
 
 				foreach (Color col in colors) {
-						if (col == oColor) {
+						if (col == color) {
 								break;
 						} else {
-								o++;
+								layer++;
 						}
 				}
 
-				return o;
+				return layer;
 		}
 
 		public static PixelToVoxel instance; 
